@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using AForge.Video;
 using AForge.Video.DirectShow;
+using FendeLia.Models;
 using FendeLia.Services;
 using DPFP;
 using DPFP.Capture;
@@ -872,6 +873,7 @@ namespace FendeLia.Forms
             topStrip = new Panel
             {
                 Dock = DockStyle.Top,
+                Width = this.ClientSize.Width,
                 Height = 58,
                 BackColor = Theme.Bg1,
                 Padding = new Padding(20, 12, 20, 12),
