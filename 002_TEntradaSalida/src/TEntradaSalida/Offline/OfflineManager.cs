@@ -145,7 +145,7 @@ namespace TEntradaSalida.Offline
         /// Base64 of SHA-256 over the UTF-8 bytes of salt followed by PIN. The 32 hash bytes become
         /// a 44-character string, which must match the format stored in sPinHash.
         /// </summary>
-        private static string ComputeHash(string pin, string salt)
+        internal static string ComputeHash(string pin, string salt)
         {
             using (var sha = System.Security.Cryptography.SHA256.Create())
             {
