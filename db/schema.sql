@@ -43,7 +43,7 @@ CREATE TABLE DONELegajoPines (
     nLegajoID INT NOT NULL PRIMARY KEY,
     sPinHash NVARCHAR(100),
     sPinSalt NVARCHAR(100),
-    lPinMustChange BIT NOT NULL DEFAULT 0,
+    lPinMustChange BIT DEFAULT 0,
     dPinChangedAt DATETIME
 );
 CREATE TABLE DONELegajoSucursales (

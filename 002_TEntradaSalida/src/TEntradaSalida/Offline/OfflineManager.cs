@@ -194,7 +194,7 @@ namespace TEntradaSalida.Offline
             var row = OfflineCache.FindLegajoByQrToken(qrToken);
             if (row == null) { HuellaLog.Write("OFFLINE QR: no encontrado token"); return false; }
             nLegajoID = Convert.ToInt32(row["nLegajoID"]);
-            sLegajoID = row["sLegajoID"] != null ? row["sLegajoID"].ToString() : "";
+            sLegajoID = row["sNumeroLegajo"] != null ? row["sNumeroLegajo"].ToString() : "";
             sLegajoNombre = row["sLegajoNombre"].ToString();
             HuellaLog.Write("OFFLINE QR: encontrado legajo=" + sLegajoNombre + " id=" + nLegajoID);
             return true;
