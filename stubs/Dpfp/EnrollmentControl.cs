@@ -31,7 +31,7 @@ namespace DPFP.Gui.Enrollment
             for (int i = 0; i < 10; i++)
             {
                 int finger = i + 1;
-                _fingers[i] = new Button { Text = finger.ToString(), Size = new Size(40, 60), FlatStyle = FlatStyle.Flat };
+                _fingers[i] = new Button { Text = finger.ToString(), Size = new Size(40, 60), FlatStyle = FlatStyle.Flat, ForeColor = Color.Black };
                 _fingers[i].Location = new Point(20 + (i % 5) * 45 + (i / 5) * 240, 40);
                 _fingers[i].Click += (s, e) => FingerClick(finger);
                 Controls.Add(_fingers[i]);
