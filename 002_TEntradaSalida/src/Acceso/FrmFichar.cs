@@ -37,7 +37,7 @@ namespace Acceso
         // Ultima fichada, para ofrecer la correccion de su tipo.
         private RRHHFichadas _ultimaOnline;
         private long _ultimaLocalId;
-        private string _ultimoTipo, _ultimoLegajo;
+        private string _ultimoTipo, _ultimoLegajo, _ultimoNombre;
 
         private PictureBox picLogo, picCamara, picHuella;
         private Label lblLegajos, lblHealth, lblAviso, lblPinTitulo, lblNroLegajo, lblPin, lblQr, lblEstado;
@@ -367,7 +367,7 @@ namespace Acceso
             else
             {
                 MostrarTipo(tipo, nombre);
-                _ultimaOnline = online; _ultimaLocalId = localId; _ultimoTipo = tipo; _ultimoLegajo = sLegajo;
+                _ultimaOnline = online; _ultimaLocalId = localId; _ultimoTipo = tipo; _ultimoLegajo = sLegajo; _ultimoNombre = nombre;
                 segundos = SegundosCorreccion();
                 if (segundos > 0)
                 {
@@ -429,7 +429,7 @@ namespace Acceso
             _ultimoTipo = nuevo;
             btnCorregir.Visible = false;
             tmrCorreccion.Stop();
-            MostrarTipo(nuevo, lblResSaludo.Text.Substring(lblResSaludo.Text.IndexOf('\n') + 1));
+            MostrarTipo(nuevo, _ultimoNombre);
             Mostrar(5);
         }
 
