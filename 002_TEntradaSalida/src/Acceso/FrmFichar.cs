@@ -63,7 +63,7 @@ namespace Acceso
             try
             {
                 var terminal = SQLServer.Ejecutar("SELECT nSucursalID FROM DONETerminales WHERE nTerminalID = @Terminal AND nEmpresaID = @Empresa",
-                    Parametro("@Terminal", SqlDbType.Int, TenantContext.TerminalId), Parametro("@Empresa", SqlDbType.Int, TenantContext.EmpresaId));
+                    SQLServer.Parametro("@Terminal", SqlDbType.Int, TenantContext.TerminalId), SQLServer.Parametro("@Empresa", SqlDbType.Int, TenantContext.EmpresaId));
                 if (terminal.Rows.Count > 0 && terminal.Rows[0][0] != DBNull.Value) _sucursalId = Convert.ToInt32(terminal.Rows[0][0]);
                 planOffline = Variable("FichadaModoOffline") == "1";
             }
@@ -166,7 +166,7 @@ namespace Acceso
                 "SELECT l.nLegajoID, l.sApellido, l.sNombre, p.sPinHash, p.sPinSalt, p.lPinMustChange, p.dPinChangedAt " +
                 "FROM DONELegajos l LEFT JOIN DONELegajoPines p ON p.nLegajoID = l.nLegajoID " +
                 "WHERE l.nEmpresaID = @Empresa AND l.sNumeroLegajo = @Numero AND l.lActiva = 1",
-                Parametro("@Empresa", SqlDbType.Int, TenantContext.EmpresaId), Parametro("@Numero", SqlDbType.VarChar, numeroLegajo));
+                SQLServer.Parametro("@Empresa", SqlDbType.Int, TenantContext.EmpresaId), SQLServer.Parametro("@Numero", SqlDbType.VarChar, numeroLegajo));
             if (dt.Rows.Count == 0) return "legajo.no_encontrado";
             var r = dt.Rows[0];
             nLegajoID = Convert.ToInt32(r["nLegajoID"]);
@@ -260,7 +260,7 @@ namespace Acceso
             var dt = SQLServer.Ejecutar(
                 "SELECT nLegajoID, sNumeroLegajo, sApellido, sNombre, nEmpresaID FROM DONELegajos " +
                 "WHERE UPPER(REPLACE(sQrToken, '-', '')) = @Token AND lActiva = 1",
-                Parametro("@Token", SqlDbType.VarChar, token.Replace("-", "").ToUpperInvariant()));
+                SQLServer.Parametro("@Token", SqlDbType.VarChar, token.Replace("-", "").ToUpperInvariant()));
             if (dt.Rows.Count == 0) return "qr.no_reconocido";
             var r = dt.Rows[0];
             if (Convert.ToInt32(r["nEmpresaID"]) != TenantContext.EmpresaId) return "qr.no_empresa";
@@ -318,7 +318,7 @@ namespace Acceso
                 "SELECT h.nLegajoID, l.sNumeroLegajo AS sLegajoID, h.nDedoID AS nDedo, h.bHuella AS iHuella, l.sApellido, l.sNombre " +
                 "FROM DONELegajoHuellas h INNER JOIN DONELegajos l ON h.nLegajoID = l.nLegajoID " +
                 "WHERE l.nEmpresaID = @Empresa AND l.lActiva = 1",
-                Parametro("@Empresa", SqlDbType.Int, TenantContext.EmpresaId));
+                SQLServer.Parametro("@Empresa", SqlDbType.Int, TenantContext.EmpresaId));
             dt.Columns.Add("sLegajoNombre");
             foreach (DataRow r in dt.Rows) r["sLegajoNombre"] = r["sApellido"] + ", " + r["sNombre"];
             return dt;
@@ -412,7 +412,7 @@ namespace Acceso
                 object valor = OfflineManager.IsOffline
                     ? OfflineCache.GetMetaValue("SegundosCorreccionES")
                     : SQLServer.Ejecutar("SELECT nSegundosCorreccionES FROM DONEEmpresas WHERE nEmpresaID = @Empresa",
-                        Parametro("@Empresa", SqlDbType.Int, TenantContext.EmpresaId)).Rows[0][0];
+                        SQLServer.Parametro("@Empresa", SqlDbType.Int, TenantContext.EmpresaId)).Rows[0][0];
                 int segundos;
                 return int.TryParse(Convert.ToString(valor), out segundos) ? segundos : 0;
             }
@@ -436,12 +436,9 @@ namespace Acceso
         private static string Variable(string clave)
         {
             var dt = SQLServer.Ejecutar("SELECT sValor FROM DONEVariablesSistema WHERE nEmpresaID = @Empresa AND sClave = @Clave",
-                Parametro("@Empresa", SqlDbType.Int, TenantContext.EmpresaId), Parametro("@Clave", SqlDbType.VarChar, clave));
+                SQLServer.Parametro("@Empresa", SqlDbType.Int, TenantContext.EmpresaId), SQLServer.Parametro("@Clave", SqlDbType.VarChar, clave));
             return dt.Rows.Count > 0 ? dt.Rows[0][0].ToString() : null;
         }
-
-        private static SqlParameter Parametro(string nombre, SqlDbType tipo, object valor)
-            => new SqlParameter(nombre, tipo) { Value = valor ?? DBNull.Value };
 
         protected override void OnFormClosing(FormClosingEventArgs e)
         {

@@ -37,6 +37,9 @@ namespace Global.Datos
             return cmd;
         }
 
+        public static SqlParameter Parametro(string nombre, SqlDbType tipo, object valor)
+            => new SqlParameter(nombre, tipo) { Value = valor };
+
         /// <summary>Ejecuta la consulta y devuelve sus filas; una falla del servidor se lanza.</summary>
         public static DataTable Ejecutar(string sql, params SqlParameter[] parms)
         {

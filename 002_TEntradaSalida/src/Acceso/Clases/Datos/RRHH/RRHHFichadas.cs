@@ -36,8 +36,8 @@ namespace Acceso.Clases.Datos.RRHH
                 var ultima = SQLServer.Ejecutar(
                     "SELECT TOP 1 sTipo FROM DONEFichadas WHERE nLegajoID = @Legajo AND nEmpresaID = @Empresa " +
                     "AND dFechaHora >= @Desde AND dFechaHora < @Hasta ORDER BY dFechaHora DESC, nFichadaID DESC",
-                    Parametro("@Legajo", SqlDbType.Int, nLegajoID), Parametro("@Empresa", SqlDbType.Int, empresaId),
-                    Parametro("@Desde", SqlDbType.DateTime, dRegistro.Date), Parametro("@Hasta", SqlDbType.DateTime, dRegistro.Date.AddDays(1)));
+                    SQLServer.Parametro("@Legajo", SqlDbType.Int, nLegajoID), SQLServer.Parametro("@Empresa", SqlDbType.Int, empresaId),
+                    SQLServer.Parametro("@Desde", SqlDbType.DateTime, dRegistro.Date), SQLServer.Parametro("@Hasta", SqlDbType.DateTime, dRegistro.Date.AddDays(1)));
                 string tipo = ultima.Rows.Count == 0 || ultima.Rows[0][0].ToString() == "S" ? "E" : "S";
 
                 if (!SQLServer.EjecutarSPInsertUpdateBool(
@@ -45,16 +45,16 @@ namespace Acceso.Clases.Datos.RRHH
                     "VALUES (@Empresa, @Legajo, @Fecha, @Tipo, @Origen, @Terminal, @Sucursal)",
                     new[]
                     {
-                        Parametro("@Empresa", SqlDbType.Int, empresaId), Parametro("@Legajo", SqlDbType.Int, nLegajoID),
-                        Parametro("@Fecha", SqlDbType.DateTime, dRegistro), Parametro("@Tipo", SqlDbType.Char, tipo),
-                        Parametro("@Origen", SqlDbType.VarChar, sOrigen), Parametro("@Terminal", SqlDbType.Int, nTerminalId),
-                        Parametro("@Sucursal", SqlDbType.Int, nSucursalID)
+                        SQLServer.Parametro("@Empresa", SqlDbType.Int, empresaId), SQLServer.Parametro("@Legajo", SqlDbType.Int, nLegajoID),
+                        SQLServer.Parametro("@Fecha", SqlDbType.DateTime, dRegistro), SQLServer.Parametro("@Tipo", SqlDbType.Char, tipo),
+                        SQLServer.Parametro("@Origen", SqlDbType.VarChar, sOrigen), SQLServer.Parametro("@Terminal", SqlDbType.Int, nTerminalId),
+                        SQLServer.Parametro("@Sucursal", SqlDbType.Int, nSucursalID)
                     }, false))
                     return false;
                 sEntraSale = tipo;
                 nFichadaID = Convert.ToInt32(SQLServer.Ejecutar(
                     "SELECT TOP 1 nFichadaID FROM DONEFichadas WHERE nLegajoID = @Legajo AND nEmpresaID = @Empresa ORDER BY dFechaHora DESC, nFichadaID DESC",
-                    Parametro("@Legajo", SqlDbType.Int, nLegajoID), Parametro("@Empresa", SqlDbType.Int, empresaId)).Rows[0][0]);
+                    SQLServer.Parametro("@Legajo", SqlDbType.Int, nLegajoID), SQLServer.Parametro("@Empresa", SqlDbType.Int, empresaId)).Rows[0][0]);
                 return true;
             }
             catch
@@ -70,8 +70,8 @@ namespace Acceso.Clases.Datos.RRHH
                 "UPDATE DONEFichadas SET sTipo = @Tipo, sModificadoPor = @Modif, dModificadoAt = SYSUTCDATETIME() WHERE nFichadaID = @Id",
                 new[]
                 {
-                    Parametro("@Tipo", SqlDbType.Char, tipoNuevo), Parametro("@Modif", SqlDbType.VarChar, modificadoPor),
-                    Parametro("@Id", SqlDbType.Int, nFichadaID)
+                    SQLServer.Parametro("@Tipo", SqlDbType.Char, tipoNuevo), SQLServer.Parametro("@Modif", SqlDbType.VarChar, modificadoPor),
+                    SQLServer.Parametro("@Id", SqlDbType.Int, nFichadaID)
                 }, false);
             if (ok) sEntraSale = tipoNuevo;
             return ok;
@@ -86,7 +86,7 @@ namespace Acceso.Clases.Datos.RRHH
             if (nSucursalID <= 0) return true;
             var dt = SQLServer.Ejecutar(
                 "SELECT lPermiteHuella, lPermitePin, lPermiteQr FROM DONELegajoSucursales WHERE nLegajoID = @Legajo AND nSucursalID = @Sucursal",
-                Parametro("@Legajo", SqlDbType.Int, nLegajoID), Parametro("@Sucursal", SqlDbType.Int, nSucursalID));
+                SQLServer.Parametro("@Legajo", SqlDbType.Int, nLegajoID), SQLServer.Parametro("@Sucursal", SqlDbType.Int, nSucursalID));
             if (dt.Rows.Count == 0 || string.IsNullOrEmpty(sOrigen)) return true;
             switch (sOrigen.ToUpperInvariant())
             {
@@ -96,8 +96,5 @@ namespace Acceso.Clases.Datos.RRHH
                 default: return true;
             }
         }
-
-        private static SqlParameter Parametro(string nombre, SqlDbType tipo, object valor)
-            => new SqlParameter(nombre, tipo) { Value = valor ?? DBNull.Value };
     }
 }
