@@ -399,6 +399,7 @@ namespace Acceso
         private void Mostrar(int segundos)
         {
             pnlResultado.Visible = true;
+            lblResTipo.Height = Math.Max(60, TextRenderer.MeasureText(lblResTipo.Text, lblResTipo.Font, new Size(lblResTipo.Width, 0), TextFormatFlags.WordBreak).Height);
             tmrResultado.Stop();
             tmrResultado.Interval = segundos * 1000;
             tmrResultado.Start();
