@@ -66,7 +66,7 @@ namespace Tests
         [Fact]
         public void SearchFindsByEachFieldWithinTheCompanyOnly()
         {
-            Assert.Equal(new[] { "1004", "1001", "1003", "1002", "1005" }, LegajoService.Buscar("").Select(l => l.NumeroLegajo));
+            Assert.Equal(new[] { "1004", "1001", "1003", "1002", "1005", "1006" }, LegajoService.Buscar("").Select(l => l.NumeroLegajo));
             Assert.Equal("Gomez", LegajoService.Buscar("1001").Single().Apellido);
             Assert.Equal("1002", LegajoService.Buscar("pere").Single().NumeroLegajo);
             var maria = LegajoService.Buscar("Maria").Single();

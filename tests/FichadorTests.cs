@@ -77,6 +77,42 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewPinIsStoredByThePunchRule()
+        {
+            Assert.Null(FrmPIN.CambiarPin("1005", "2222", "4321", "4321"));
+            Assert.Null(FrmFichar.VerificarPin("1005", "4321", out var id, out var nombre));
+            Assert.Equal("legajo.pin_incorrecto", FrmFichar.VerificarPin("1005", "2222", out id, out nombre));
+            Assert.Null(FrmPIN.Guardar(4, "1111", "98765", "98765", false));
+            Assert.Null(FrmFichar.VerificarPin("1004", "98765", out id, out nombre));
+            Assert.Equal("legajo.sin_pin", FrmFichar.VerificarPin("1006", "1357", out id, out nombre));
+            Assert.Null(FrmPIN.Guardar(id, null, "1357", "1357", false));
+            Assert.Null(FrmFichar.VerificarPin("1006", "1357", out id, out nombre));
+        }
+
+        [Fact]
+        public void APinChangeIsRefusedWithItsReason()
+        {
+            Assert.Equal("pin.ingrese_legajo", FrmPIN.CambiarPin("", "1234", "4321", "4321"));
+            Assert.Equal("legajo.no_encontrado", FrmPIN.CambiarPin("2001", "1234", "4321", "4321"));
+            Assert.Equal("pin.ingrese_actual", FrmPIN.CambiarPin("1001", "", "4321", "4321"));
+            Assert.Equal("pin.actual_incorrecto", FrmPIN.CambiarPin("1001", "9999", "4321", "4321"));
+            Assert.Equal("pin.actual_incorrecto", FrmPIN.CambiarPin("1006", "1234", "4321", "4321"));
+            Assert.Equal("pin.nuevo_min_length", FrmPIN.CambiarPin("1001", "1234", "123", "123"));
+            Assert.Equal("pin.nuevo_min_length", FrmPIN.CambiarPin("1001", "1234", "1234567", "1234567"));
+            Assert.Equal("pin.nuevo_min_length", FrmPIN.CambiarPin("1001", "1234", "12a4", "12a4"));
+            Assert.Equal("pin.nuevos_no_match", FrmPIN.CambiarPin("1001", "1234", "4321", "4322"));
+            Assert.Equal("pin.debe_diferente", FrmPIN.CambiarPin("1001", "1234", "1234", "1234"));
+            Assert.Equal("pin.min_length", FrmPIN.Guardar(5, "2222", "12", "12", false));
+            Assert.Equal("pin.no_match", FrmPIN.Guardar(5, "2222", "4321", "1234", false));
+            Assert.Equal("pin.debe_diferente", FrmPIN.Guardar(5, "2222", "2222", "2222", false));
+            File.WriteAllText(Path.Combine(Folder, "sqlserver-standin.db.down"), "");
+            Assert.Equal("pin.save_error", FrmPIN.Guardar(5, "2222", "4321", "4321", false));
+            File.Delete(Path.Combine(Folder, "sqlserver-standin.db.down"));
+            Assert.Null(FrmFichar.VerificarPin("1001", "1234", out var id, out var nombre));
+            Assert.Equal("legajo.pin_expirado_cambiar", FrmFichar.VerificarPin("1005", "2222", out id, out nombre));
+        }
+
+        [Fact]
         public void QrTokenIsLookedUpInThisCompany()
         {
             Assert.Null(FrmFichar.BuscarPorQrToken("6F1C2A9E3B4D4E5F8A7B1C2D3E4F5A61", out var id, out var legajo, out var nombre));
@@ -112,7 +148,7 @@ namespace Tests
         [Fact]
         public void CacheChecksPinsAndFindsQrTokensFromTheServerCopy()
         {
-            Assert.Equal(4, OfflineCache.GetCachedLegajosCount());
+            Assert.Equal(5, OfflineCache.GetCachedLegajosCount());
             Assert.True(OfflineManager.VerificarPinOffline("1001", "1234", out var id, out var legajo, out var nombre, out var expirado));
             Assert.Equal(1, id);
             Assert.False(expirado);

@@ -1,7 +1,7 @@
 -- Seed of the SQL Server stand-in, for runs and tests. Desktop sign-in: admin@demo.local with
 -- password Demo1234! (the other accounts share it). Fichador PINs: legajo 1001 -> 1234,
 -- 1002 -> 5678 (PIN punch not allowed at branch 1), 1004 -> 1111 (must change),
--- 1005 -> 2222 (expired).
+-- 1005 -> 2222 (expired); 1006 has no PIN yet.
 INSERT INTO DONEEmpresas VALUES (1, 'Empresa Demo', 'DEMO', 1, 'es', 30);
 INSERT INTO DONEEmpresas VALUES (2, 'Otra Empresa', 'OTRA', 1, 'es', 0);
 INSERT INTO DONEEmpresas VALUES (3, 'Empresa Baja', 'BAJA', 0, 'es', 0);
@@ -25,7 +25,8 @@ INSERT INTO DONELegajos (nLegajoID, nEmpresaID, sNumeroLegajo, sApellido, sNombr
  (3, 1, '1003', 'Lopez', 'Maria', '7d6c5b4a-3e2f-4a1b-8c9d-0e1f2a3b4c73', 0),
  (4, 1, '1004', 'Diaz', 'Carla', '9e8d7c6b-5a4f-4e3d-8c2b-1a0f9e8d7c84', 1),
  (5, 1, '1005', 'Sosa', 'Pedro', '2a3b4c5d-6e7f-4a8b-9c0d-1e2f3a4b5c95', 1),
- (6, 2, '2001', 'Ruiz', 'Carlos', 'c4d5e6f7-a8b9-4c0d-8e1f-2a3b4c5d6e06', 1);
+ (6, 2, '2001', 'Ruiz', 'Carlos', 'c4d5e6f7-a8b9-4c0d-8e1f-2a3b4c5d6e06', 1),
+ (7, 1, '1006', 'Vega', 'Lucia', NULL, 1);
 INSERT INTO DONELegajoPines VALUES (1, '2oCf9EofhZcdaTx0kiYSkyfPcusF9UsKX1U6bfp+rVQ=', 's4lA', 0, NULL);
 INSERT INTO DONELegajoPines VALUES (2, 'ROZqeWSEDVxewZaASl0I5Y/YsekJuY7Hc8dAw0aiKG0=', 's4lB', 0, NULL);
 INSERT INTO DONELegajoPines VALUES (4, 'DyNr4m+8P6W403BrSdF91A0p2iBSqGNgveRDhiXrYYc=', 's4lC', 1, NULL);

@@ -20,10 +20,10 @@ namespace Acceso
     /// </summary>
     public class FrmFichar : Form
     {
-        private static readonly Color Fondo = Color.FromArgb(0x11, 0x16, 0x20);
-        private static readonly Color Texto = Color.FromArgb(0xEA, 0xEA, 0xF0);
-        private static readonly Color Ok = Color.FromArgb(0x22, 0xC5, 0x5E);
-        private static readonly Color Error = Color.FromArgb(0xEF, 0x44, 0x44);
+        internal static readonly Color Fondo = Color.FromArgb(0x11, 0x16, 0x20);
+        internal static readonly Color Texto = Color.FromArgb(0xEA, 0xEA, 0xF0);
+        internal static readonly Color Ok = Color.FromArgb(0x22, 0xC5, 0x5E);
+        internal static readonly Color Error = Color.FromArgb(0xEF, 0x44, 0x44);
 
         private int _sucursalId;
         private volatile bool _sinConexion;
@@ -44,7 +44,7 @@ namespace Acceso
         private Label lblResTipo, lblResSaludo;
         private Panel pnlTop, pnlAviso, pnlResultado;
         private TextBox txtLegajo, txtPin;
-        private Button btnFichar, btnCorregir;
+        private Button btnFichar, btnCambiarPin, btnCorregir;
         private readonly System.Windows.Forms.Timer tmrResultado = new System.Windows.Forms.Timer();
         private readonly System.Windows.Forms.Timer tmrCorreccion = new System.Windows.Forms.Timer();
 
@@ -146,13 +146,35 @@ namespace Acceso
                 return;
             }
             if (_sinConexion) { MostrarError(Lang.T("offline.sin_conexion_msg")); return; }
-            try
-            {
-                var error = VerificarPin(legajo, pin, out id, out nombre);
-                if (error != null) { MostrarError(Lang.T(error)); return; }
-            }
+            string error;
+            try { error = VerificarPin(legajo, pin, out id, out nombre); }
             catch { MostrarError(Lang.T("fichada.error")); return; }
+            if (error == "legajo.sin_pin")
+            {
+                if (MessageBox.Show(this, Lang.T("legajo.sin_pin_crear"), Lang.T("pin.title"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                    AbrirPin(new FrmPIN(id, null, "pin.msg_cambio_pin_title"), "legajo.pin_creado");
+                return;
+            }
+            if (error == "legajo.admin_requiere_cambio" || error == "legajo.pin_expirado_cambiar")
+            {
+                AbrirPin(new FrmPIN(id, pin, error == "legajo.admin_requiere_cambio" ? error : "pin.msg_pin_expirado"), "legajo.pin_cambiado_re_ingrese");
+                return;
+            }
+            if (error != null) { MostrarError(Lang.T(error)); return; }
             FicharOnline(id, legajo, nombre, "PIN");
+        }
+
+        private void btnCambiarPin_Click(object sender, EventArgs e)
+        {
+            if (OfflineManager.IsOffline || _sinConexion) { MostrarError(Lang.T("legajo.cambio_pin_offline")); return; }
+            AbrirPin(new FrmPIN(), "pin.cambiado_ok");
+        }
+
+        /// <summary>Abre el alta o cambio de PIN y, si se guardo, muestra el aviso.</summary>
+        private void AbrirPin(FrmPIN frm, string aviso)
+        {
+            using (frm)
+                if (frm.ShowDialog(this) == DialogResult.OK) MostrarMensaje(Lang.T(aviso), Ok);
         }
 
         /// <summary>
@@ -387,11 +409,13 @@ namespace Acceso
             lblResSaludo.Text = Lang.T(tipo == "E" ? "fichada.bienvenido" : "fichada.hasta_luego") + "\n" + nombre;
         }
 
-        private void MostrarError(string texto)
+        private void MostrarError(string texto) => MostrarMensaje(texto, Error);
+
+        private void MostrarMensaje(string texto, Color color)
         {
             btnCorregir.Visible = false;
             lblResTipo.Text = texto;
-            lblResTipo.ForeColor = Error;
+            lblResTipo.ForeColor = color;
             lblResSaludo.Text = "";
             Mostrar(4);
         }
@@ -482,6 +506,8 @@ namespace Acceso
             btnFichar = new Button { Text = Lang.T("main.btn_fichar"), Location = new Point(190, 170), Size = new Size(200, 40), FlatStyle = FlatStyle.Flat, BackColor = Color.FromArgb(0xE1, 0x1D, 0x2E), ForeColor = Color.White };
             btnFichar.Click += btnFichar_Click;
             AcceptButton = btnFichar;
+            btnCambiarPin = new Button { Text = Lang.T("main.cambiar_pin"), Location = new Point(190, 216), Size = new Size(200, 30), FlatStyle = FlatStyle.Flat };
+            btnCambiarPin.Click += btnCambiarPin_Click;
 
             picCamara = new PictureBox { Location = new Point(480, 30), Size = new Size(320, 200), SizeMode = PictureBoxSizeMode.Zoom, BackColor = Color.Black, Visible = false };
             lblQr = new Label { Text = Lang.T("estado.presente_qr"), AutoSize = false, Location = new Point(480, 234), Size = new Size(380, 24), Visible = false };
@@ -496,7 +522,7 @@ namespace Acceso
             pnlResultado.Controls.AddRange(new Control[] { btnCorregir, lblResSaludo, lblResTipo });
 
             var pnlCentro = new Panel { Dock = DockStyle.Fill };
-            pnlCentro.Controls.AddRange(new Control[] { lblPinTitulo, lblNroLegajo, txtLegajo, lblPin, txtPin, btnFichar, picCamara, lblQr, picHuella, lblEstado });
+            pnlCentro.Controls.AddRange(new Control[] { lblPinTitulo, lblNroLegajo, txtLegajo, lblPin, txtPin, btnFichar, btnCambiarPin, picCamara, lblQr, picHuella, lblEstado });
             Controls.Add(pnlCentro);
             Controls.Add(pnlResultado);
             Controls.Add(pnlAviso);
