@@ -194,10 +194,9 @@ namespace TEntradaSalida.Offline
                 catch (Exception ex)
                 {
                     HuellaLog.Write("OFFLINE SYNC ERROR localId=" + row["nFichadaLocalID"] + ": " + ex.Message);
-                    // When an exception is thrown, the row is still marked synced and counted, so
-                    // it is not picked up on a later pass.
-                    MarkSynced(Convert.ToInt32(row["nFichadaLocalID"]));
-                    synced++;
+                    // As when Actualizar returns false, the loop stops and this row and the
+                    // remaining ones stay unsynced, in their order, for the next pass.
+                    break;
                 }
             }
             HuellaLog.Write("OFFLINE SYNC: completado, synced=" + synced + "/" + pending.Rows.Count);
