@@ -33,6 +33,15 @@ namespace Tests
             Assert.Equal("SuperAdmin", TenantContext.UserRol);
         }
 
+        [Fact]
+        public void FiveWrongPasswordsInARowLockTheAccount()
+        {
+            for (int i = 0; i < 4; i++) Assert.False(AuthService.Login("admin@demo.local", "otra").Ok);
+            Assert.True(AuthService.Login("admin@demo.local", "Demo1234!").Ok);
+            for (int i = 0; i < 5; i++) Assert.Equal("Email o contrasena incorrectos.", AuthService.Login("admin@demo.local", "otra").Error);
+            Assert.Equal("Cuenta bloqueada temporalmente. Intentalo mas tarde.", AuthService.Login("admin@demo.local", "Demo1234!").Error);
+        }
+
         [Theory]
         [InlineData("", "Demo1234!", "Email y contrasena son obligatorios.")]
         [InlineData("admin@demo.local", " ", "Email y contrasena son obligatorios.")]

@@ -29,6 +29,7 @@ namespace FendeLia.Forms
 
         private List<LegajoService.LegajoItem> _resultados = new List<LegajoService.LegajoItem>();
         private int _legajoSeleccionadoId = 0;
+        private int _cargaLegajoSeq = 0;
         private LegajoService.LegajoItem _legajoActual = null;
         private readonly Template[] _templatesEnMemoria = new Template[10];
         private EnrollmentControl _enrollCtrl;
@@ -161,6 +162,8 @@ namespace FendeLia.Forms
                 // The query runs off the UI thread; the list is rebuilt only after it returns, and
                 // if it throws the previous rows stay in place.
                 _resultados = await Task.Run(() => LegajoService.Buscar(texto));
+                // The text changed while this search ran: the newer search fills the list.
+                if (texto != txtSearch.Text) return;
                 lstLegajos.BeginUpdate();
                 lstLegajos.Items.Clear();
                 foreach (var r in _resultados)
@@ -235,7 +238,11 @@ namespace FendeLia.Forms
             try
             {
                 MostrarStatus("Cargando legajo...", Theme.TextD3);
+                int seq = ++_cargaLegajoSeq;
                 var legajo = await Task.Run(() => LegajoService.Obtener(id));
+                // Only the last load asked for is shown, so an earlier one that ends later does
+                // not become the current record.
+                if (seq != _cargaLegajoSeq) return;
                 // A missing record leaves the previous selection and its in-memory templates
                 // untouched.
                 if (legajo == null)
@@ -253,18 +260,21 @@ namespace FendeLia.Forms
                 lblLegajoNombre.Text = legajo.Apellido + ", " + legajo.Nombre;
                 lblLegajoBadge.Visible = legajo.IsActive;
                 // Preview de la foto si existe (NULL si nunca se capturó una)
+                var oldS = picFotoPreview.Image;
                 if (legajo.Foto != null && legajo.Foto.Length > 0)
                 {
-                    // Image.FromStream needs its stream open for the image's lifetime; disposing
-                    // the MemoryStream here works for the usual decoders but can break formats
-                    // that read lazily.
-                    using var ms = new MemoryStream(legajo.Foto);
-                    picFotoPreview.Image = Image.FromStream(ms);
+                    // Image.FromStream needs its stream open for the image's lifetime, so the
+                    // MemoryStream is left to the image.
+                    picFotoPreview.Image = Image.FromStream(new MemoryStream(legajo.Foto));
                 }
                 else
                 {
                     picFotoPreview.Image = null;
                 }
+                // The previous preview and the last capture or uploaded file are released.
+                if (oldS != null && !ReferenceEquals(oldS, _ultimoFrameBmp)) oldS.Dispose();
+                _ultimoFrameBmp?.Dispose();
+                _ultimoFrameBmp = null;
                 ActualizarEstadoHuellas();
                 ActualizarDisponibilidadEnroll();
                 MostrarStatus("Legajo " + legajo.NumeroLegajo + " cargado.", Theme.Ok);

@@ -10,6 +10,9 @@ namespace FendeLia.Services
     /// </summary>
     internal static class AuthService
     {
+        private const int MaxIntentosFallidos = 5;
+        private const int MinutosBloqueo = 5;
+
         public class LoginResult
         {
             public bool Ok;
@@ -35,7 +38,8 @@ SELECT TOP 1
     u.AccesoAdminDesktop, u.LockoutEnd, u.AccessFailedCount,
     (SELECT TOP 1 r.Name FROM AspNetUserRoles ur
        INNER JOIN AspNetRoles r ON ur.RoleId = r.Id
-       WHERE ur.UserId = u.Id) AS Rol,
+       WHERE ur.UserId = u.Id
+       ORDER BY CASE WHEN r.Name = 'SuperAdmin' THEN 0 ELSE 1 END) AS Rol,
     (SELECT sDescripcion FROM DONEEmpresas WHERE nEmpresaID = u.EmpresaId) AS EmpresaNombre,
     (SELECT sCodigo FROM DONEEmpresas WHERE nEmpresaID = u.EmpresaId) AS EmpresaCodigo,
     (SELECT lActiva FROM DONEEmpresas WHERE nEmpresaID = u.EmpresaId) AS EmpresaActiva
@@ -51,8 +55,8 @@ WHERE u.NormalizedEmail = @Email";
                     if (!(u.IsActive != null && (bool)u.IsActive)) return new LoginResult { Ok = false, Error = "La cuenta esta desactivada." };
 
                     bool accesoDesktop = u.AccesoAdminDesktop != null && (bool)u.AccesoAdminDesktop;
-                    // Only one role name is read, so a user with several roles is treated as
-                    // SuperAdmin only if that role is the one returned.
+                    // Only one role name is read; SuperAdmin comes first, so a user with several
+                    // roles that include it is treated as SuperAdmin.
                     string rol = u.Rol as string ?? "";
                     if (!accesoDesktop && rol != "SuperAdmin")
                         return new LoginResult { Ok = false, Error = "Este usuario no tiene acceso al Administrador desktop." };
@@ -65,8 +69,18 @@ WHERE u.NormalizedEmail = @Email";
                     // The password is checked only after the active, access and lockout checks, so
                     // an inactive, unauthorised or locked account is refused without its password
                     // being tested.
+                    // Each wrong password counts; the fifth in a row locks the account for five
+                    // minutes and starts the count again, as the portal's Identity does. A right
+                    // password starts the count again too.
                     if (!IdentityPasswordVerifier.VerifyPassword(u.PasswordHash as string, password))
+                    {
+                        int fallos = Convert.ToInt32(u.AccessFailedCount) + 1;
+                        bool bloquear = fallos >= MaxIntentosFallidos;
+                        cn.Execute("UPDATE AspNetUsers SET AccessFailedCount = @Fallos, LockoutEnd = @Hasta WHERE Id = @Id",
+                            new { Fallos = bloquear ? 0 : fallos, Hasta = bloquear ? DateTime.UtcNow.AddMinutes(MinutosBloqueo) : (DateTime?)null, Id = (string)u.Id });
                         return new LoginResult { Ok = false, Error = "Email o contrasena incorrectos." };
+                    }
+                    cn.Execute("UPDATE AspNetUsers SET AccessFailedCount = 0 WHERE Id = @Id", new { Id = (string)u.Id });
 
                     // A null EmpresaActiva, which includes a user whose EmpresaId matches no row
                     // in DONEEmpresas, counts as an inactive company.
