@@ -1,6 +1,7 @@
 // Stand-in for SQL Server, which can't be had here: a DbProviderFactory, registered under its
 // own invariant name "SqlServerStandIn" in standin.config, that hands each statement to SQLite and
-// rewrites only the T-SQL the programs send (TOP n, SYSUTCDATETIME(), the sys.columns check).
+// rewrites only the T-SQL the programs send (TOP n, SYSUTCDATETIME(), the sys.columns check) and
+// stores a datetimeoffset parameter as SQL Server does in a DATETIME column.
 // Its database file is created from db/schema.sql and seed.sql when missing. A relative Data
 // Source lies in the folder named by STANDIN_DB_DIR, or in the temp folder. While a file named
 // like the database plus ".down" exists, the server is down: opening a connection throws.
@@ -127,7 +128,14 @@ namespace SqlServerStandIn
         }
 
         public override void Cancel() => _inner.Cancel();
-        public override int ExecuteNonQuery() => _inner.ExecuteNonQuery();
+        public override int ExecuteNonQuery()
+        {
+            // A datetimeoffset value goes into a DATETIME column as SQL Server converts it: its
+            // clock time, without the offset.
+            foreach (SQLiteParameter p in _inner.Parameters)
+                if (p.Value is DateTimeOffset dto) { p.DbType = DbType.DateTime; p.Value = dto.DateTime; }
+            return _inner.ExecuteNonQuery();
+        }
         public override object ExecuteScalar() => _inner.ExecuteScalar();
         public override void Prepare() => _inner.Prepare();
         protected override DbParameter CreateDbParameter() => _inner.CreateParameter();

@@ -77,7 +77,7 @@ WHERE u.NormalizedEmail = @Email";
                         int fallos = Convert.ToInt32(u.AccessFailedCount) + 1;
                         bool bloquear = fallos >= MaxIntentosFallidos;
                         cn.Execute("UPDATE AspNetUsers SET AccessFailedCount = @Fallos, LockoutEnd = @Hasta WHERE Id = @Id",
-                            new { Fallos = bloquear ? 0 : fallos, Hasta = bloquear ? DateTime.UtcNow.AddMinutes(MinutosBloqueo) : (DateTime?)null, Id = (string)u.Id });
+                            new { Fallos = bloquear ? 0 : fallos, Hasta = bloquear ? DateTimeOffset.Now.AddMinutes(MinutosBloqueo) : (DateTimeOffset?)null, Id = (string)u.Id });
                         return new LoginResult { Ok = false, Error = "Email o contrasena incorrectos." };
                     }
                     cn.Execute("UPDATE AspNetUsers SET AccessFailedCount = 0 WHERE Id = @Id", new { Id = (string)u.Id });
