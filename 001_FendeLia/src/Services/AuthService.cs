@@ -38,8 +38,7 @@ SELECT TOP 1
     u.AccesoAdminDesktop, u.LockoutEnd, u.AccessFailedCount,
     (SELECT TOP 1 r.Name FROM AspNetUserRoles ur
        INNER JOIN AspNetRoles r ON ur.RoleId = r.Id
-       WHERE ur.UserId = u.Id
-       ORDER BY CASE WHEN r.Name = 'SuperAdmin' THEN 0 ELSE 1 END) AS Rol,
+       WHERE ur.UserId = u.Id) AS Rol,
     (SELECT sDescripcion FROM DONEEmpresas WHERE nEmpresaID = u.EmpresaId) AS EmpresaNombre,
     (SELECT sCodigo FROM DONEEmpresas WHERE nEmpresaID = u.EmpresaId) AS EmpresaCodigo,
     (SELECT lActiva FROM DONEEmpresas WHERE nEmpresaID = u.EmpresaId) AS EmpresaActiva
@@ -55,8 +54,8 @@ WHERE u.NormalizedEmail = @Email";
                     if (!(u.IsActive != null && (bool)u.IsActive)) return new LoginResult { Ok = false, Error = "La cuenta esta desactivada." };
 
                     bool accesoDesktop = u.AccesoAdminDesktop != null && (bool)u.AccesoAdminDesktop;
-                    // Only one role name is read; SuperAdmin comes first, so a user with several
-                    // roles that include it is treated as SuperAdmin.
+                    // Only one role name is read, so a user with several roles is treated as
+                    // SuperAdmin only if that role is the one returned.
                     string rol = u.Rol as string ?? "";
                     if (!accesoDesktop && rol != "SuperAdmin")
                         return new LoginResult { Ok = false, Error = "Este usuario no tiene acceso al Administrador desktop." };
